@@ -58,6 +58,17 @@ public class AchievementsManager : MonoBehaviour
 
     public void Start()
     {
+        ColorTwist.SignalProvider.OnScoreUpdate.AddListener(OnScoreUpdate);
+    }
+
+    void OnDestroy()
+    {
+        ColorTwist.SignalProvider.OnScoreUpdate.RemoveListener(OnScoreUpdate);
+    }
+
+    void OnScoreUpdate(int i_Score)
+    {
+        CheckIfScoreAchievementsReached();
     }
 
     /// <summary>

@@ -11,8 +11,8 @@ public class CalculateScrollWidth : MonoBehaviour {
     private void Reset()
     {
         int childCount = transform.childCount;
-        // Spacing needs two children; with two or fewer the previous Delta is kept.
-        if (childCount > 2)
+        // Spacing needs two children; with fewer the previous Delta is kept.
+        if (childCount >= 2)
         {
             float firstPosition = transform.GetChild(0).GetComponent<RectTransform>().localPosition.x;
             float secondPosition = transform.GetChild(1).GetComponent<RectTransform>().localPosition.x;

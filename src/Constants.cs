@@ -1,5 +1,7 @@
 using UnityEngine;
 
+namespace ColorTwist
+{
 /// <summary>
 /// Store links, the leaderboard id and the analytics names used by the game.
 /// </summary>
@@ -79,4 +81,5 @@ public class Constants : MonoBehaviour {
 	/// </summary>
 	public const string k_FirstRun = "FirstRun";
 	public const string k_ReviveCountDown = "ReviveCountDown";
+}
 }

@@ -19,8 +19,8 @@ namespace ColorTwist {
 		protected GameManager GManager;
 
 		/// <summary>
-		/// Split across every cast per cycle and divided by ball speed, so a faster ball is checked
-		/// more often.
+		/// Split across every cast per cycle and divided by ball speed (at least 1), so a faster ball
+		/// is checked more often.
 		/// </summary>
 		[Tooltip("Duration in seconds for iteration. Bigger value - less load on CPU. Will be scaled with ball speed.")]
 		[SerializeField]
@@ -194,8 +194,9 @@ namespace ColorTwist {
 			if (CastToNextPlatform) count++;
 			if (CastToNextRotatable) count++;
 
-			// A ball speed of zero divides by zero.
-			return new WaitForSeconds(WaitDuration / count / Ball.Speed);
+			// Speeds below 1 count as 1, so a stopped ball (the tutorial sets speed 0) still waits a
+			// finite time.
+			return new WaitForSeconds(WaitDuration / count / Mathf.Max(Ball.Speed, 1f));
 		}
 
 		RaycastHit[] CastSphere(Vector3 position, float distance, float radius) {

@@ -189,7 +189,7 @@ namespace ColorTwist
     	public CharactersDictionary CharactersDictionary;
 
     	[Inject]
-    	public SoundManager SoundManager { get; set; }
+    	public TabTale.SoundManager SoundManager { get; set; }
 
     	[Inject]
     	public RewardedAdResultSignal rewardedAdResultSignal { get; set; }

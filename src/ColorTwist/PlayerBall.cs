@@ -315,6 +315,14 @@ namespace ColorTwist
 
             platform.OnBallContact(this);
         }
+        /// <summary>
+        /// The sphere collider's radius in world units, scaled by the largest scale component.
+        /// </summary>
+        public float GetRadius()
+        {
+            var scale = CachedTransform.lossyScale;
+            return GetComponent<SphereCollider>().radius * Mathf.Max(scale.x, Mathf.Max(scale.y, scale.z));
+        }
         public void DirectTo(Vector3 position)
         {
             MoveDirection = (position - CachedTransform.position).normalized;

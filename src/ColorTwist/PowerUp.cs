@@ -11,7 +11,7 @@ namespace ColorTwist
         public ParticleSystem ParticleVisualEffect;
         public ParticleSystem ObjectExplode;
         public float PowerUpDuration = 4f;
-        [Inject] public SoundManager SoundManager { get; set; }
+        [Inject] public TabTale.SoundManager SoundManager { get; set; }
 
         public void ActiveParticleEffect(bool active)
         {

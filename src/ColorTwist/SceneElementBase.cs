@@ -10,7 +10,7 @@ namespace ColorTwist
         private Collider _cachedCollider;
         private BoxCollider _cachedBoxCollider;
 
-        [Inject] public SoundManager SoundManager { get; set; }
+        [Inject] public TabTale.SoundManager SoundManager { get; set; }
 
         /// <summary>
         /// These are looked up on first access. A null lookup is retried on the next call.

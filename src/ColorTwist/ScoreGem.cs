@@ -34,7 +34,7 @@ namespace ColorTwist
         protected float PlatformOffset;
 
 	    [Inject]
-	    public SoundManager SoundManager { get; set; }
+	    public TabTale.SoundManager SoundManager { get; set; }
 
 		// i_Parent sets a parent for the bonus.
         public void Initialize(int value, Platform p, Transform i_Parent)
