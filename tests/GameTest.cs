@@ -33,8 +33,39 @@ namespace Tests
             Application.persistentDataPath = Save;
             UnityEngine.Random.InitState(1);
             EngineHost.RegisterScene(GameScene.Name, GameScene.Build);
+            Reload();
+        }
+
+        /// <summary>
+        /// Loads the Game scene again, as a new start of the host over the same save folder does.
+        /// </summary>
+        protected static void Reload()
+        {
             EngineHost.LoadScene(GameScene.Name);
             EngineHost.Frame();
+        }
+
+        /// <summary>
+        /// Marks both tutorials done and reloads, so runs are not stopped by them.
+        /// </summary>
+        protected static void SkipTutorials()
+        {
+            GameDataManager.Instance.IsColorCubeTutorialActivated = true;
+            GameDataManager.Instance.IsPowerUpCubeTutorialActivated = true;
+            Reload();
+        }
+
+        /// <summary>
+        /// Runs frames until the condition holds; false when it did not within the time.
+        /// </summary>
+        protected static bool RunUntil(Func<bool> condition, float seconds = 60f)
+        {
+            for (int i = 0; i < seconds * 60; i++)
+            {
+                if (condition()) return true;
+                EngineHost.Frame();
+            }
+            return condition();
         }
 
         protected static GameManager Game { get { return UnityEngine.Object.FindObjectOfType<GameManager>(); } }
