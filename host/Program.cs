@@ -33,7 +33,14 @@ namespace Host
             while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
             {
                 if (line.Trim().Length == 0) continue;
-                Console.WriteLine(Run(line) ?? Status());
+                try
+                {
+                    Console.WriteLine(Run(line) ?? Status());
+                }
+                catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+                {
+                    Console.WriteLine("bad command: " + line);
+                }
             }
             Quit();
             return 0;

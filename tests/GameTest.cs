@@ -25,7 +25,7 @@ namespace Tests
             Injector.Reset();
             foreach (FieldInfo f in typeof(GameManager).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
             {
-                if (!f.IsLiteral && !f.IsInitOnly && !f.FieldType.IsGenericType && (f.FieldType.IsClass || Nullable.GetUnderlyingType(f.FieldType) != null)) f.SetValue(null, null);
+                if (!f.IsLiteral && !f.IsInitOnly && (f.FieldType.IsClass && !f.FieldType.IsGenericType || Nullable.GetUnderlyingType(f.FieldType) != null)) f.SetValue(null, null);
             }
             GameManager.s_IsStartGameImmediately = false;
             GameManager.noTurnCounter = 0;
