@@ -1,4 +1,5 @@
-using DG.Tweening;
+using System.Collections;
+using UnityEngine;
 
 namespace ColorTwist
 {
@@ -11,12 +12,21 @@ namespace ColorTwist
         {
             ScoreManager.Instance.MultiplicationScoreFactor = 2;
             ActiveParticleEffect(true);
+            GameManager.Instance.StartCoroutine(Undo());
+        }
 
-            DOVirtual.DelayedCall(PowerUpDuration, () =>
+        /// <summary>
+        /// Runs on GameManager and, as the tutorial's pause of all tweens meant, counts no time while a
+        /// tutorial shows.
+        /// </summary>
+        private IEnumerator Undo()
+        {
+            for (float time = 0f; time < PowerUpDuration; time += GameManagerGUI.Instance.TutorialController.IsShown ? 0f : Time.deltaTime)
             {
-                ScoreManager.Instance.MultiplicationScoreFactor = 1;
-                ActiveParticleEffect(false);
-            }, false);
+                yield return null;
+            }
+            ScoreManager.Instance.MultiplicationScoreFactor = 1;
+            ActiveParticleEffect(false);
         }
     }
 }

@@ -1,4 +1,5 @@
-using DG.Tweening;
+using System.Collections;
+using UnityEngine;
 
 namespace ColorTwist
 {
@@ -13,13 +14,22 @@ namespace ColorTwist
             player.IsPowerUpProtection = true;
             player.SetPlayerVisualEffect(true);
             ActiveParticleEffect(true);
+            GameManager.Instance.StartCoroutine(Undo(player));
+        }
 
-            DOVirtual.DelayedCall(PowerUpDuration, () =>
+        /// <summary>
+        /// Runs on GameManager and, as the tutorial's pause of all tweens meant, counts no time while a
+        /// tutorial shows.
+        /// </summary>
+        private IEnumerator Undo(PlayerBall i_Player)
+        {
+            for (float time = 0f; time < PowerUpDuration; time += GameManagerGUI.Instance.TutorialController.IsShown ? 0f : Time.deltaTime)
             {
-                player.IsPowerUpProtection = false;
-                player.SetPlayerVisualEffect(false);
-                ActiveParticleEffect(false);
-            }, false);
+                yield return null;
+            }
+            i_Player.IsPowerUpProtection = false;
+            i_Player.SetPlayerVisualEffect(false);
+            ActiveParticleEffect(false);
         }
     }
 }

@@ -1,4 +1,4 @@
-using DG.Tweening;
+using System.Collections;
 using UnityEngine;
 
 namespace ColorTwist
@@ -29,13 +29,23 @@ namespace ColorTwist
             player.Speed = gameManager.PowerUpSpeedChange.OriginalSpeed * SpeedFactor;
             ActiveParticleEffect(true);
 
-            DOVirtual.DelayedCall(PowerUpDuration, () =>
+            gameManager.StartCoroutine(Undo(gameManager, player));
+        }
+
+        /// <summary>
+        /// Runs on GameManager and, as the tutorial's pause of all tweens meant, counts no time while a
+        /// tutorial shows.
+        /// </summary>
+        private IEnumerator Undo(GameManager i_GameManager, PlayerBall i_Player)
+        {
+            for (float time = 0f; time < PowerUpDuration; time += GameManagerGUI.Instance.TutorialController.IsShown ? 0f : Time.deltaTime)
             {
-                player.Speed = gameManager.PowerUpSpeedChange.OriginalSpeed;
-                gameManager.PowerUpSpeedChange.isActive = false;
-                player.Animator.SetBool(SpeedFactor > 1 ? "IsSpeedRun" : "IsSlowDown", false);
-                ActiveParticleEffect(false);
-            }, false);
+                yield return null;
+            }
+            i_Player.Speed = i_GameManager.PowerUpSpeedChange.OriginalSpeed;
+            i_GameManager.PowerUpSpeedChange.isActive = false;
+            i_Player.Animator.SetBool(SpeedFactor > 1 ? "IsSpeedRun" : "IsSlowDown", false);
+            ActiveParticleEffect(false);
         }
     }
 }
