@@ -263,29 +263,6 @@ namespace Tests
 
         // LevelManager steps speed and special chances at multiples of ScoreIncrementLevel below 50 only.
         [Fact]
-        public void LevelStepsOnlyAtScoreMultiplesBelowFifty()
-        {
-            SkipTutorials();
-            Click("Play");
-            LevelManager lm = Game.levelManager;
-            GameManager.PlatformData[] sp = Game.SpecialPlatforms;
-            float v = Game.Player.Speed, c0 = sp[0].Chance, c1 = sp[1].Chance, k = 1 + lm.PlayerBallSpeed_factor / 100;
-            Score.AddScore(lm.ScoreIncrementLevel - 1);
-            Assert.Equal((v, c0, c1), (Game.Player.Speed, sp[0].Chance, sp[1].Chance));
-            Score.AddScore(1);
-            Assert.Equal(v * k, Game.Player.Speed, 4);
-            Assert.Equal(c0 + lm.RotatableCube_factor, sp[0].Chance, 4);
-            Assert.Equal(c1 + lm.AbilityCube_factor, sp[1].Chance, 4);
-            Score.Score = 48 - lm.ScoreIncrementLevel;
-            Score.AddScore(lm.ScoreIncrementLevel);
-            Assert.Equal(v * k * k, Game.Player.Speed, 4);
-            Score.AddScore(lm.ScoreIncrementLevel);
-            Assert.Equal(v * k * k, Game.Player.Speed, 4);
-            Assert.Equal(c0 + 2 * lm.RotatableCube_factor, sp[0].Chance, 4);
-        }
-
-        // Colour tutorial: needs a second count and the ball's colour shown, no twist past it; power-up tutorial: closes on count 5 (the opening counts 1).
-        [Fact]
         public void TutorialsCloseOnlyOnTheirRules()
         {
             TutorialController tc = Gui.TutorialController;

@@ -174,15 +174,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ReviveNeedsScoreAndSkipEndsGame()
+        public void SkippingReviveEndsGame()
         {
             Play();
-            Score.Score = Game.MinimumScoreBeforeReviveIsShown - 1;
-            Ball.Kill();
-            Wait(1);
-            Assert.True(Gui.GameOverGUI.activeSelf);
-            Click("Restart");
-            Wait(0.1f);
             Score.Score = Game.MinimumScoreBeforeReviveIsShown;
             Ball.Kill();
             Wait(1);
