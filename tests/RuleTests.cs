@@ -213,6 +213,9 @@ namespace Tests
                 }
                 dir = t.Direction;
                 plane = t.Plane;
+                // MakeTurn refuses a new leg that would run into older track.
+                Assert.DoesNotContain(all, p => p.PathIdx < t.PlatformIndex - 5 && Vector3.Dot(p.transform.position - t.transform.position, dir) > 0f
+                    && Vector3.Cross(p.transform.position - t.transform.position, dir).magnitude < game.IntersectionRadius - 1.5f);
             }
             Assert.True(changes > 10, "plane changes: " + changes);
         }
