@@ -105,7 +105,7 @@ namespace Host
         public static string Status()
         {
             GameManagerGUI gui = UnityEngine.Object.FindObjectOfType<GameManagerGUI>();
-            string panel = gui == null ? "-" : new[] { gui.StartGUI, gui.GameOverGUI, gui.ReviveGUI, gui.StoreGUI, gui.TutorialGUI, gui.QuitGameGUI, gui.PauseGameGUI }
+            string panel = gui == null ? "-" : new[] { gui.QuitGameGUI, gui.PauseGameGUI, gui.StartGUI, gui.GameOverGUI, gui.ReviveGUI, gui.StoreGUI, gui.TutorialGUI }
                 .Where(o => o.activeSelf).Select(o => o.name).DefaultIfEmpty("none").First();
             GameManager game = UnityEngine.Object.FindObjectOfType<GameManager>();
             ScoreManager score = UnityEngine.Object.FindObjectOfType<ScoreManager>();
