@@ -383,5 +383,23 @@ namespace Tests
             cube.Initialize(0, null, Vector3.forward, PlaneType.X, Vector3.right, Game.Player, false, false);
             Assert.Equal(-90, cube.RotationStep);
         }
+
+        // The camera's overlap loop keeps running after a tutorial stopped the ball (speed 0).
+        [Fact]
+        public void CameraHidesBlockingPlatformAfterATutorialStoppedTheBall()
+        {
+            Click("Play");
+            Assert.True(RunUntil(() => Gui.TutorialGUI.activeSelf, 10));
+            Wait(1);
+            for (int i = 0; i < 8 && Gui.TutorialGUI.activeSelf; i++)
+            {
+                Click("Tap");
+                Wait(0.6f);
+            }
+            Assert.True(RunUntil(() => !Gui.TutorialGUI.activeSelf, 3));
+            Vector3 between = Vector3.Lerp(Camera.main.transform.position, Game.Player.transform.position, 0.5f);
+            GameObject blocker = Object.Instantiate(Game.BlankPlatform, between, Quaternion.identity);
+            Assert.True(RunUntil(() => !blocker.transform.Find("Target").gameObject.activeSelf, 2));
+        }
     }
 }

@@ -77,7 +77,7 @@ namespace Tests
             Action<Platform> roll = p => planes.Add(p.Plane);
             SignalProvider.OnPlatformRollover.AddListener(roll);
             Click("Play");
-            for (int i = 0; i < 500; i++)
+            for (int i = 0; i < 600; i++)
             {
                 Wait(0.1f);
                 fovs.Add(Camera.main.fieldOfView);
