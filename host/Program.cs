@@ -100,7 +100,7 @@ namespace Host
 
         /// <summary>
         /// One line: game time, shown panel, score, best, diamonds, lives, ball colour, next rotatable platform's colour,
-        /// ball position.
+        /// ball position, music icon, the ball's character and the open popup (last, as its text may hold spaces).
         /// </summary>
         public static string Status()
         {
@@ -111,10 +111,15 @@ namespace Host
             ScoreManager score = UnityEngine.Object.FindObjectOfType<ScoreManager>();
             PlayerBall ball = game == null ? null : game.Player;
             Platform next = game == null ? null : game.GetNextRotatablePlatform();
+            MusicToggle music = gui == null ? null : gui.GetComponentInChildren<MusicToggle>(true);
+            string popup = gui == null ? "-" : gui.HighScorePopUpGUI.activeSelf ? gui.HighScorePopUpGUI.name
+                : gui.AchievementPopUpGUI.activeSelf ? gui.AchievementPopUpGUI.name + ":" + gui.AchievementPopUpGUI.GetComponentInChildren<Text>().text : "none";
             return string.Format(System.Globalization.CultureInfo.InvariantCulture,
-                "t={0:0.00} panel={1} score={2} best={3} diamonds={4} lives={5} ball={6} next={7} pos={8}",
+                "t={0:0.00} panel={1} score={2} best={3} diamonds={4} lives={5} ball={6} next={7} pos={8} music={9} character={10} popup={11}",
                 Time.time, panel, score?.Score, score?.HighScore, score?.TotalDiamonds, game?.PlayerLives,
-                ball ? ball.Color.ToString() : "-", next ? next.CurrentColor.ToString() : "-", ball ? ball.transform.position.ToString() : "-");
+                ball ? ball.Color.ToString() : "-", next ? next.CurrentColor.ToString() : "-", ball ? ball.transform.position.ToString() : "-",
+                music ? (music.MusicOnIcon.gameObject.activeSelf ? "on" : "off") : "-",
+                ball && ball.ModelContainer.transform.childCount > 0 ? ball.ModelContainer.transform.GetChild(0).name.Replace("(Clone)", "") : "-", popup);
         }
     }
 }

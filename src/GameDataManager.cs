@@ -84,7 +84,7 @@ public class GameDataManager
     public int Attempts { get { return m_Data.Attempts; } set { Set(ref m_Data.Attempts, value); } }
     public int SessionAttempts { get { return m_Data.SessionAttempts; } set { Set(ref m_Data.SessionAttempts, value); } }
     public string SelectedCharacter { get { return m_Data.SelectedCharacter; } set { Set(ref m_Data.SelectedCharacter, value); } }
-    public int UnlockedCharactersCounter { get { return m_Data.UnlockedCharactersCounter; } }
+    public int UnlockedCharactersCounter { get { return m_Data.UnlockedCharactersCounter; } set { Set(ref m_Data.UnlockedCharactersCounter, value); } }
     public bool IsGameStart { get { return m_Data.IsGameStart; } set { Set(ref m_Data.IsGameStart, value); } }
     public bool ExecutedGPOnGameStart { get { return m_Data.ExecutedGPOnGameStart; } }
     public bool IsColorCubeTutorialActivated { get { return m_Data.IsColorCubeTutorialActivated; } set { Set(ref m_Data.IsColorCubeTutorialActivated, value); } }

@@ -318,7 +318,7 @@ namespace Tests
             GameDataManager f = GameDataManager.Instance;
             Assert.NotSame(g, f);
             Assert.Equal(Enumerable.Range(2, ints.Length), ints.Select(p => (int)p.GetValue(f)));
-            Assert.Equal(("Runner", true, false, true, 1), (f.SelectedCharacter, f.IsColorCubeTutorialActivated, f.IsPowerUpCubeTutorialActivated, f.IsGameStart, f.UnlockedCharactersCounter));
+            Assert.Equal(("Runner", true, false, true), (f.SelectedCharacter, f.IsColorCubeTutorialActivated, f.IsPowerUpCubeTutorialActivated, f.IsGameStart));
             Assert.True(ints.Length >= 15);
         }
 

@@ -124,7 +124,16 @@ namespace Tests
             Assert.True(Logged("Analytics: start_screen_length seconds="));
             Wait(0.1f);
             Assert.Equal(400f, Gui.StoreGUI.transform.Find("CharacterList").GetComponent<RectTransform>().sizeDelta.x);
+            int flickers = 0;
+            Action flicker = () => flickers++;
+            SignalProvider.OnDiamondsFlicker.AddListener(flicker);
             Click("SelectRunner");
+            SignalProvider.OnDiamondsFlicker.RemoveListener(flicker);
+            Assert.Equal((1, 0, "Roller"), (flickers, Score.TotalDiamonds, GameDataManager.Instance.SelectedCharacter));
+            Program.Run("ad Diamonds 110");
+            Click("SelectRunner");
+            Assert.Equal((10, 2), (Score.TotalDiamonds, GameDataManager.Instance.UnlockedCharactersCounter));
+            Assert.True(Logged("Social: progress ACHIEVEMENT_ID_RUNNER 100"));
             Transform models = Game.Player.ModelContainer.transform;
             Assert.Equal(1, models.childCount);
             Assert.Equal("Runner(Clone)", models.GetChild(0).name);
@@ -135,6 +144,10 @@ namespace Tests
             Assert.True(Gui.GamePlay.activeSelf);
             Reload();
             Assert.Equal("Runner(Clone)", Game.Player.ModelContainer.transform.GetChild(0).name);
+            Click("Store");
+            Click("SelectRoller");
+            Click("SelectRunner");
+            Assert.Equal(("Runner", 10), (GameDataManager.Instance.SelectedCharacter, Score.TotalDiamonds));
         }
 
         [Fact]
@@ -224,12 +237,15 @@ namespace Tests
         [Fact]
         public void EscapeDispatchesBackButton()
         {
-            int n = 0;
-            Action back = () => n++;
-            SignalProvider.OnBackButtonPressed.AddListener(back);
             Program.Run("key Escape");
-            SignalProvider.OnBackButtonPressed.RemoveListener(back);
-            Assert.Equal(1, n);
+            Assert.True(Gui.QuitGameGUI.activeSelf);
+            Assert.Equal(0f, Time.timeScale);
+            Program.Run("key Escape");
+            Assert.False(Gui.QuitGameGUI.activeSelf);
+            Assert.Equal(1f, Time.timeScale);
+            Program.Run("key R");
+            Program.Run("key Escape");
+            Assert.True(Gui.QuitGameGUI.activeSelf);
         }
 
         [Fact]

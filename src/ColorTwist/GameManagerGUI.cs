@@ -87,6 +87,7 @@ namespace ColorTwist
             // destroyed instance would still receive game-over signals.
             SignalProvider.OnGameOver.AddListener(OnGameOver);
             SignalProvider.OnGameOverRevive.AddListener(OnGameOverRevive);
+            SignalProvider.OnBackButtonPressed.AddListener(ToggleQuitGameGUI);
 
             // Layers are unmuted and music started only on the first run; later scene reloads
             // leave the player's mute choices as they are.
@@ -141,6 +142,7 @@ namespace ColorTwist
 
             SignalProvider.OnGameOver.RemoveListener(OnGameOver);
             SignalProvider.OnGameOverRevive.RemoveListener(OnGameOverRevive);
+            SignalProvider.OnBackButtonPressed.RemoveListener(ToggleQuitGameGUI);
         }
 
         public void StartGame()
