@@ -119,7 +119,7 @@ namespace Host
                 Time.time, panel, score?.Score, score?.HighScore, score?.TotalDiamonds, game?.PlayerLives,
                 ball ? ball.Color.ToString() : "-", next ? next.CurrentColor.ToString() : "-", ball ? ball.transform.position.ToString() : "-",
                 music ? (music.MusicOnIcon.gameObject.activeSelf ? "on" : "off") : "-",
-                ball && ball.ModelContainer.transform.childCount > 0 ? ball.ModelContainer.transform.GetChild(0).name.Replace("(Clone)", "") : "-", popup);
+                ball ? ball.ModelContainer.transform.GetChild(0).name.Replace("(Clone)", "") : "-", popup);
         }
     }
 }
