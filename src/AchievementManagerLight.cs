@@ -47,11 +47,13 @@ public class AchievementManagerLight : GameView {
     }
 
     /// <summary>
-    /// Unlike onMatchEnd this does not check authentication, so the runner achievement can be
-    /// marked done locally while unauthenticated.
+    /// Like onMatchEnd this returns while unauthenticated, so the match-end recheck reports the
+    /// runner achievement once signed in.
     /// </summary>
     void onCharacterUnlocked()
     {
+        if (!socialService.IsAuthenticated) return;
+
         // More than one unlocked character means a character beyond the first one has been
         // unlocked.
         m_IsRunnerUnlocked = GameDataManager.Instance.UnlockedCharactersCounter > 1;

@@ -45,13 +45,13 @@ public class AchievementsManager : MonoBehaviour
     //singleton
     static AchievementsManager m_Instance = null;
     /// <summary>
-    /// Found lazily in the scene on first use and cached afterwards.
+    /// Found lazily in the scene on first use, and again once the cached one is destroyed.
     /// </summary>
     public static AchievementsManager Instance
     {
         get
         {
-            m_Instance = m_Instance ?? FindObjectOfType<AchievementsManager>();
+            m_Instance = m_Instance != null ? m_Instance : FindObjectOfType<AchievementsManager>();
             return m_Instance;
         }
     }

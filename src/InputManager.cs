@@ -23,12 +23,12 @@ using ColorTwist;
 		{
             get
             {
-                m_Instance = m_Instance ?? FindObjectOfType<InputManager>();
+                m_Instance = m_Instance != null ? m_Instance : FindObjectOfType<InputManager>();
                 return m_Instance;
             }
         }
 		
-	    void awake()
+	    void Awake()
 	    {
 	        Input.multiTouchEnabled = IsMultiTouchEnabled;
 	    }

@@ -40,7 +40,7 @@ public class ScoreManager : GameView
     {
         get
         {
-            m_Instance = m_Instance ?? FindObjectOfType<ScoreManager>();
+            m_Instance = m_Instance != null ? m_Instance : FindObjectOfType<ScoreManager>();
             return m_Instance;
         }
     }

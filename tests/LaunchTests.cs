@@ -15,6 +15,9 @@ namespace Tests
             Assert.False(first.IsColored);
             Assert.Equal(BaseColor.Blank, first.CurrentColor);
             Assert.NotEqual(BaseColor.Blank, Game.Player.Color);
+            Input.multiTouchEnabled = true;
+            Reload();
+            Assert.False(Input.multiTouchEnabled);
         }
     }
 }

@@ -115,7 +115,7 @@ namespace Tests
             Assert.Equal(10 + cube.Score, GameDataManager.Instance.HighScore);
         }
 
-        // AchievementManagerLight at match end: thresholds inclusive, each reported once, nothing while signed out.
+        // AchievementManagerLight at match end: thresholds inclusive, each reported once, nothing while signed out, not even an unlock.
         [Fact]
         public void AchievementsReportedOnceAtThresholdsNotWhenSignedOut()
         {
@@ -125,14 +125,16 @@ namespace Tests
             int N(string id) { return EngineHost.Lines.Count(l => l.Contains("progress ACHIEVEMENT_ID_" + id + " ")); }
             g.HighScore = 25;
             g.Attempts = 49;
+            g.UnlockedCharactersCounter = 2;
             social.IsAuthenticated = false;
+            SignalProvider.OnCharacterUnLocked.Dispatch();
             end.Dispatch();
-            Assert.Equal(0, N("10_POINTS"));
+            Assert.Equal(0, N("10_POINTS") + N("RUNNER"));
             Assert.NotEqual(100, g.Achievement10Points);
             social.IsAuthenticated = true;
             end.Dispatch();
             end.Dispatch();
-            Assert.Equal((1, 1, 0, 0), (N("10_POINTS"), N("25_POINTS"), N("50_POINTS"), N("50_GAMES")));
+            Assert.Equal((1, 1, 0, 0, 1), (N("10_POINTS"), N("25_POINTS"), N("50_POINTS"), N("50_GAMES"), N("RUNNER")));
             g.HighScore = 49;
             g.Attempts = 50;
             end.Dispatch();
@@ -342,7 +344,10 @@ namespace Tests
         [Fact]
         public void PlatformSideLookupIsExactLastWinsAndRotationWraps()
         {
+            var prefab = Game.SpecialPlatforms[0].Platform.GetComponent<Platform>();
+            ((Transform)typeof(Platform).GetField("TargetTransform", Any).GetValue(prefab)).eulerAngles = new Vector3(0, 0, 89.99f);
             var cube = Make<Platform>(0);
+            Assert.Equal(BaseColor.Green, cube.CurrentColor);
             Assert.Equal(BaseColor.Green, cube.GetSideByRotation(90).Value.Color);
             Assert.Null(cube.GetSideByRotation(45));
             Assert.Null(cube.GetSideByRotation(450));

@@ -57,9 +57,12 @@ namespace Tests
             Assert.Equal(at, Ball.transform.position);
             Click("Tap");
             Assert.False(Ball.Visual.activeSelf || Logged("Sound: color_cube_turn"));
+            Ball.IsRotateVisual = true;
             Click("Play");
             Wait(0.5f);
             Assert.True(Running);
+            Assert.False(Logged("[Exception]"));
+            Assert.NotEqual(Vector3.zero, Ball.Visual.transform.localEulerAngles);
             Assert.True(Ball.transform.position.z > at.z + 0.5f);
             Click("Tap");
             Assert.True(Logged("Sound: color_cube_turn"));
@@ -220,6 +223,8 @@ namespace Tests
             Click("Home");
             Wait(0.1f);
             Assert.True(old == null && Gui.StartGUI.activeSelf && !Ball.enabled);
+            EngineHost.LoadScene(GameScene.Name);
+            Assert.True(GameManagerGUI.Instance && GameManager.Instance && InputManager.Instance);
         }
 
         [Fact]

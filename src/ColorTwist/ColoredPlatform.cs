@@ -15,7 +15,7 @@ namespace ColorTwist {
 		        GameManager.Instance.ColorCubePassed++;
 				SoundManager.PlaySound(SoundMappingExtended.Map.SoundEffectColorChange, TabTale.SoundLayer.Main);
 
-                // Score is only added when a floating-number prefab is set.
+                // The floating number shows only when its prefab is set.
                 if (FloatingNumber != null)
                 {
                     // Edits the prefab itself before instantiating it, so the copy has this text
@@ -23,20 +23,20 @@ namespace ColorTwist {
                     FloatingNumber.GetComponent<TextMesh>().text = Score.ToString();
                     FloatingNumber.GetComponent<TextMesh>().color = Utils.ParseColor(GameManager.Instance.Player.Color);
                     Instantiate(FloatingNumber, i_Player.transform.position, Quaternion.identity);
+                }
 
-                    ScoreManager.Instance.AddScore(Score);
+                ScoreManager.Instance.AddScore(Score);
 
-					// The high-score notice needs an earlier positive high score and shows once
-					// per match.
-					if(ScoreManager.Instance.Score > GameDataManager.Instance.HighScore &&
-                        GameDataManager.Instance.HighScore > 0 &&
-                        !GameManager.Instance.PlayerViewedHighScore){
-                        
-						SoundManager.PlaySound(SoundMappingExtended.Map.HighScoreBoom, TabTale.SoundLayer.Main);
+				// The high-score notice needs an earlier positive high score and shows once
+				// per match.
+				if(ScoreManager.Instance.Score > GameDataManager.Instance.HighScore &&
+                    GameDataManager.Instance.HighScore > 0 &&
+                    !GameManager.Instance.PlayerViewedHighScore){
+                    
+					SoundManager.PlaySound(SoundMappingExtended.Map.HighScoreBoom, TabTale.SoundLayer.Main);
 
-                        GameManager.Instance.PlayerViewedHighScore = true;
-                        GameManagerGUI.Instance.OpenHighScore();
-                    }
+                    GameManager.Instance.PlayerViewedHighScore = true;
+                    GameManagerGUI.Instance.OpenHighScore();
                 }
 
 		        // Within the planned number of colour cubes the ball takes the next cube's colour;

@@ -337,7 +337,7 @@ namespace ColorTwist
         {
             get
             {
-            	m_Instance = m_Instance ?? FindObjectOfType<GameManager>();
+            	m_Instance = m_Instance != null ? m_Instance : FindObjectOfType<GameManager>();
             	return m_Instance;
             }
         }

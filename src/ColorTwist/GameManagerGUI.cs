@@ -57,14 +57,14 @@ namespace ColorTwist
         public IBillingService billingService { get; set; }
 
         /// <summary>
-        /// Found by scene lookup on first use and cached; Start refreshes the cache, so a scene
-        /// reload does not keep a destroyed instance.
+        /// Found by scene lookup when none is cached or the cached one was destroyed, so a scene
+        /// reload does not keep a destroyed instance; Start refreshes the cache.
         /// </summary>
         public static GameManagerGUI Instance
         {
             get
             {
-                m_Instance = m_Instance ?? FindObjectOfType<GameManagerGUI>();
+                m_Instance = m_Instance != null ? m_Instance : FindObjectOfType<GameManagerGUI>();
                 return m_Instance;
             }
         }

@@ -42,7 +42,7 @@ namespace ColorTwist {
 
         [Conditional("UNITY_EDITOR")]
         public static void Debug(string message = "") {
-            UnityEngine.Debug.Log(string.Format("(" + UnityEngine.Time.realtimeSinceStartup + ") " + message));
+            UnityEngine.Debug.Log("(" + UnityEngine.Time.realtimeSinceStartup + ") " + message);
         }
 
         [Conditional("UNITY_EDITOR")]

@@ -74,10 +74,10 @@ namespace ColorTwist
         public BaseColor CurrentColor { get; protected set; }
         public Side CurrentSide { get; protected set; }
         /// <summary>
-        /// The getter wraps the stored target z into one turn so it can equal a Side.Rotation. The
-        /// setter stores the raw value.
+        /// The getter rounds the stored target z to a whole degree and wraps it into one turn so it
+        /// can equal a Side.Rotation. The setter stores the raw value.
         /// </summary>
-        public int Rotation { get { return NGUIMath.WrapAngle360((int)TargetRotation.z); } set { TargetRotation.z = value; } }
+        public int Rotation { get { return NGUIMath.WrapAngle360(Mathf.RoundToInt(TargetRotation.z)); } set { TargetRotation.z = value; } }
         public int PathIdx { get; protected set; }
         protected BaseColor OneTwistColor;
         protected BaseColor TwoTwistColor;

@@ -83,6 +83,7 @@ namespace ColorTwist
         protected override void Awake()
         {
             base.Awake();
+            _rendererTransform = Visual.transform;
         }
 
         protected override void Start()
@@ -129,9 +130,7 @@ namespace ColorTwist
 
             SetPositionOnAxes(_currentPlane, _alignPos.Value, ref v);
 
-            // The accumulated value is divided again every frame. With AlignDuration 2 and a
-            // deltaTime of 0.1, it goes 0.05, then 0.075, then about 0.09.
-            _alignTimer = Mathf.Min(1F, (_alignTimer + Time.deltaTime) / AlignDuration);
+            _alignTimer = Mathf.Min(1F, _alignTimer + Time.deltaTime / AlignDuration);
             v = Vector3.Lerp(CachedTransform.position, v, _alignTimer);
 
             CachedRigidBody.MovePosition(v);
@@ -289,13 +288,12 @@ namespace ColorTwist
             var colorVal = Color;
             var values = System.Enum.GetValues(typeof(BaseColor));
 
+            // The sound plays once, when the current color is not Blank.
+            if (colorVal != BaseColor.Blank)
+                SoundManager.PlaySound(SoundMappingExtended.Map.SoundEffectColorChange, SoundLayer.Main);
+
             while (colorVal == Color || colorVal == BaseColor.Blank)
             {
-                // The sound plays on the first pass when the current color is not Blank, and again
-                // for each redraw of that same color.
-                if (colorVal != BaseColor.Blank)
-                    SoundManager.PlaySound(SoundMappingExtended.Map.SoundEffectColorChange, SoundLayer.Main);
-
                 var randomIdx = Random.Range(0, values.Length);
                 colorVal = (BaseColor)values.GetValue(randomIdx);
             }
@@ -382,7 +380,7 @@ namespace ColorTwist
 
                 DOVirtual.DelayedCall(0.6f, () =>
                 {
-                    Destroy(playerLiveDuplicate);
+                    Destroy(playerLiveDuplicate.gameObject);
                     SignalProvider.OnGameOverRevive.Dispatch();
                 });
 

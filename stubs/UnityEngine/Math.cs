@@ -269,6 +269,7 @@ namespace UnityEngine
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
         public static float Abs(float f) { return Math.Abs(f); }
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
         public static bool Approximately(float a, float b)
         {
