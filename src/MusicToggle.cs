@@ -27,7 +27,8 @@ public class MusicToggle : GameView
         m_Button.onClick.AddListener(OnMusicAndSoundToggle);
 
         // Icons are set now, again when the sound manager signals ready, and once more two
-        // real-time seconds later if the toggle still exists, so a mute state loaded late still shows.
+        // real-time seconds later if the toggle still exists, so a mute state loaded late still
+        // shows.
         SoundManager.soundManagerReadySignal.AddListener(SetMusicAndSoundIcons);
         SetMusicAndSoundIcons();
 
