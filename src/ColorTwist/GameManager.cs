@@ -1005,7 +1005,6 @@ namespace ColorTwist
                 if (newMoveDirection == oldDirection)
                 {
                     var turnPosition = LastPlatformPosition + oldDirection * TurnPointPlatformOffset - PlatformSize / 2 * newDirection;
-                    var defaultPosition = turnPosition;
                     // When the new plane's normal is not parallel to the move direction, the point
                     // is raised a further 2.5 ball radii along the new normal.
                     var isConnectionUnEqual = !Utils.AbsEqual(newDirection, _moveDirection);
@@ -1101,7 +1100,6 @@ namespace ColorTwist
         {
             const int TOTAL_TIME_TO_ZOOM_OUT = 1;
 
-            float zoomOutTransitionTime = (float)TOTAL_TIME_TO_ZOOM_OUT;
             int _countNoTurnArrayList = noTurnArrayList.Count;
             int _firstPossiblePath = _countNoTurnArrayList - AmountOfPlatforms + _preStepMinTemp;
             int _secondPossiblePath = _countNoTurnArrayList - AmountOfPlatforms + _preStepMaxTemp;
@@ -1156,7 +1154,7 @@ namespace ColorTwist
                 {   
                     return;
                 }
-                Camera.main.DOFieldOfView(ZoomOutNeeded, zoomOutTransitionTime).OnComplete(() => { });
+                Camera.main.DOFieldOfView(ZoomOutNeeded, TOTAL_TIME_TO_ZOOM_OUT).OnComplete(() => { });
             }
         }
 
@@ -1410,14 +1408,14 @@ namespace ColorTwist
 
             var gemSampleId = Random.Range(0, ScoreGems.Length);
 
-            GameObject newObject = (GameObject)Instantiate(ScoreGems[gemSampleId].gameObject, p.CachedTransform.position, Quaternion.identity);
+            GameObject newObject = Instantiate(ScoreGems[gemSampleId].gameObject, p.CachedTransform.position, Quaternion.identity);
             var sg = newObject.GetComponent<ScoreGem>();
             sg.Initialize(sg.Score,p, ScoreGemsParent);
         }
 
         private void CreateTurnPoint(Vector3 pos, Vector3 direction, PlaneType plane, Vector3 alignPos)
         {
-            var obj = (GameObject)Instantiate(TurnPointSample.gameObject, pos, Quaternion.identity);
+            var obj = Instantiate(TurnPointSample.gameObject, pos, Quaternion.identity);
             TurnPoint tp = obj.GetComponent<TurnPoint>();
             tp.Initialize(direction, ++_turnCounter, TurnPointParent, plane, alignPos, TotalPlatformCounter, CurrentCreatedPlatform);
             _turningPoints.Add(tp);
@@ -1438,7 +1436,7 @@ namespace ColorTwist
             }
 
             Platform platform;
-            var newPlatform = (GameObject)Instantiate(prefab, NextPlatformPosition, Quaternion.identity);
+            var newPlatform = Instantiate(prefab, NextPlatformPosition, Quaternion.identity);
             platform = newPlatform.GetComponent<Platform>();
             var isTurnPlatform = _lastPlatformTurnIndex == TotalPlatformCounter;
             platform.Initialize(TotalPlatformCounter, PlatformsParent, _moveDirection, _currentPlane, GetPlaneNormal(_currentPlane), Player, showArrow, isTurnPlatform);

@@ -147,7 +147,7 @@ namespace ColorTwist
                 {
                     // PowerUps[i] pairs with Sides[i] for i from 0 to 3, so both arrays need at
                     // least four entries. Several entries can fire if their angles coincide.
-                    if (Mathf.Approximately((float)platform.CurrentSide.Rotation, PowerUps[0].AngleActivated))
+                    if (Mathf.Approximately(platform.CurrentSide.Rotation, PowerUps[0].AngleActivated))
                     {
                         Destroy(platform.Sides[0].PowerUp3DObject);
 
@@ -156,7 +156,7 @@ namespace ColorTwist
                         PowerUps[0].powerUp.GetComponent<PowerUp_SpeedBoost>().SpeedChange();
                     }
 
-                    if (Mathf.Approximately((float)platform.CurrentSide.Rotation, PowerUps[1].AngleActivated))
+                    if (Mathf.Approximately(platform.CurrentSide.Rotation, PowerUps[1].AngleActivated))
                     {
                         Destroy(platform.Sides[1].PowerUp3DObject);
 
@@ -165,14 +165,14 @@ namespace ColorTwist
                         PowerUps[1].powerUp.GetComponent<PowerUp_SpeedBoost>().SpeedChange();
                     }
 
-                    if (Mathf.Approximately((float)platform.CurrentSide.Rotation, PowerUps[2].AngleActivated))
+                    if (Mathf.Approximately(platform.CurrentSide.Rotation, PowerUps[2].AngleActivated))
                     {
                         Destroy(platform.Sides[2].PowerUp3DObject);
 
                         PowerUps[2].powerUp.GetComponent<PowerUp_DoubleScore>().IncreaseGemValue();
                     }
 
-                    if (Mathf.Approximately((float)platform.CurrentSide.Rotation, PowerUps[3].AngleActivated))
+                    if (Mathf.Approximately(platform.CurrentSide.Rotation, PowerUps[3].AngleActivated))
                     {
                         Destroy(platform.Sides[3].PowerUp3DObject);
 
@@ -375,7 +375,7 @@ namespace ColorTwist
 
             if (m_PlayerLives > 1)
             {
-                PlayerBall playerLiveDuplicate = (PlayerBall)Instantiate(this, CachedTransform.position, CachedTransform.rotation);
+                PlayerBall playerLiveDuplicate = Instantiate(this, CachedTransform.position, CachedTransform.rotation);
                 playerLiveDuplicate.ExplodePlayerAndShakeObject();
 
                 DOVirtual.DelayedCall(0.6f, () =>

@@ -39,7 +39,7 @@ namespace ColorTwist
 
         public void InitParticleExplode()
         {
-            ParticleSystem objParticle = Instantiate(ObjectExplode, transform.position, Quaternion.identity) as ParticleSystem;
+            ParticleSystem objParticle = Instantiate(ObjectExplode, transform.position, Quaternion.identity);
             // The explosion copy removes itself after two seconds.
             Destroy(objParticle.gameObject, 2.0f);
         }

@@ -72,7 +72,7 @@ namespace ColorTwist
 			if ( ParticleDestruction != null) {
 				// Effect copy is destroyed after 2.5 seconds, since the gem itself is removed at
 				// once.
-				var clone = Instantiate( ParticleDestruction, gameObject.transform.position, Quaternion.identity) as ParticleSystem;
+				var clone = Instantiate( ParticleDestruction, gameObject.transform.position, Quaternion.identity);
 				GetComponent<MeshExploder>().Explode();
 				Destroy(clone.gameObject, 2.5f);
 			}
