@@ -102,10 +102,10 @@ namespace ColorTwist {
 
 					// add platforms around the found one to platforms to deactivate
 					for (int i = platform.PathIdx - DeactivationNearest; i < platform.PathIdx + DeactivationNearest; i++) {
-						Platform temp = GManager.GetPlatformByIdx(i);
-						if (temp == null) continue;
+						Platform nearbyPlatform = GManager.GetPlatformByIdx(i);
+						if (nearbyPlatform == null) continue;
 
-						addFound(temp);
+						addFound(nearbyPlatform);
 					}
 				}
 			};
@@ -170,7 +170,7 @@ namespace ColorTwist {
 					}
 
 					// Remove properly shown platforms
-					OptimizedPlatforms.RemoveAll(platform1 => platformsToShow.Contains(platform1));
+					OptimizedPlatforms.RemoveAll(platform => platformsToShow.Contains(platform));
 
 					// Cache waiting for deactivation
 					foreach (Platform platform in foundPlatforms) {

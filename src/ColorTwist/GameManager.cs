@@ -358,7 +358,7 @@ namespace ColorTwist
 
         protected override void Start()
         {
-            const bool _TUTORIAL_WAS_SHOWN = true;
+            const bool _IS_FIRST_RUN = true;
             int _i;
 
             base.Start();
@@ -419,7 +419,7 @@ namespace ColorTwist
             SetCharacter(GameDataManager.Instance.SelectedCharacter);
 
             // Load signals are only dispatched on the first run of the process.
-            if (s_IsFirstRun == _TUTORIAL_WAS_SHOWN)
+            if (s_IsFirstRun == _IS_FIRST_RUN)
             {
                 GameDataManager.Instance.IsGameStart = true;
                 SignalProvider.OnApplicationLoaded.Dispatch();
@@ -684,7 +684,7 @@ namespace ColorTwist
         /// Freezes the ball, pauses all tweens and restarts the tap count before showing the
         /// tutorial.
         /// </summary>
-        public void ShowTutorial2(Platform i_NextPlatform)
+        public void FreezeAndShowTutorial(Platform i_NextPlatform)
         {
             if (GameManagerGUI.Instance.TutorialController.IsTutorialAvailable(i_NextPlatform))
             {
@@ -1232,7 +1232,7 @@ namespace ColorTwist
         /// </summary>
         protected void SpawnPlatform(bool forceBlank = false, bool availableForOutfit = true)
         {
-            const int NO_COLOR_CUBE_WAS_PASSED = 0;
+            const int SCORE_GEM_DUE = 0;
 
             _requireTurn = false;
 
@@ -1341,7 +1341,7 @@ namespace ColorTwist
             // The gem countdown keeps falling on ineligible platforms, so once due, a gem goes on
             // the first eligible one: not forced blank, not a turn, open for outfit, not a
             // power-up cube.
-            if (_scoreGemsCounter <= NO_COLOR_CUBE_WAS_PASSED &&
+            if (_scoreGemsCounter <= SCORE_GEM_DUE &&
                 Player != null &&
                 !forceBlank &&
                 !_requireTurn &&

@@ -266,7 +266,7 @@ namespace ColorTwist
             if (PlayerPlaneRenderer != null)
                 PlayerPlaneRenderer.RenderPlane(this);
 
-            GameManager.Instance.ShowTutorial2(NextPlatform);
+            GameManager.Instance.FreezeAndShowTutorial(NextPlatform);
         }
 
         /// <summary>
