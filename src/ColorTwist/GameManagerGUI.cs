@@ -427,7 +427,7 @@ namespace ColorTwist
         public void OpenAppPage()
         {
             AnalyticsManager.Instance.ReportAnalytics(Constants.eAnalyticsEvents.rate_us, Constants.eAnalyticsValues.coin_balance, Constants.eAnalyticsValues.game_time);
-            Application.OpenURL("market://details?id=com.example.colortwist");
+            Application.OpenURL(Constants.k_GooglePlayLink);
         }
 
         public void CloseHighScore()
