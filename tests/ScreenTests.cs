@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Jobs J13..J25: popups, achievements, music, store, pause/quit, ads, links, app pause, back key,
+    /// <summary>Popups, achievements, music, store, pause/quit, ads, links, app pause, back key,
     /// plane marks, kept object, public calls.</summary>
     public class ScreenTests : GameTest
     {
